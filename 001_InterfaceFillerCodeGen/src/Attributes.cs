@@ -42,6 +42,35 @@ namespace InterfaceFillerCodeGen
         public CallerParamByNameAttribute(string paramName) => ParamName = paramName;
     }
 
+    /// <summary>
+    /// Binds the parameter to the interface method's parameter at Value, counted from the end
+    /// when FromEnd is true.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Parameter, Inherited = false)]
+    public sealed class CallerParamByIndexAttribute : Attribute, IIFAttribute
+    {
+        public int Value { get; }
+
+        public bool FromEnd { get; }
+
+        public string Name => "InterfaceFillerCodeGen.CallerParamByIndexAttribute";
+
+        public CallerParamByIndexAttribute(int value, bool fromEnd = false)
+        {
+            Value = value;
+            FromEnd = fromEnd;
+        }
+    }
+
+    /// <summary>
+    /// Written by the generator on every method it generates.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    public class IFCodeGenAttribute : Attribute, IIFAttribute
+    {
+        public string Name => "InterfaceFillerCodeGen.IFCodeGenAttribute";
+    }
+
     [AttributeUsage(AttributeTargets.Method)]
     public class WrapperAttribute : Attribute, IIFAttribute
     {

@@ -1,4 +1,5 @@
 using Microsoft.CodeAnalysis;
+using Microsoft.CodeAnalysis.CSharp;
 using Microsoft.CodeAnalysis.CSharp.Syntax;
 using System;
 using System.Collections.Generic;
@@ -66,11 +67,11 @@ namespace InterfaceFillerCodeGen
                                                                 .Select(method =>
                                                                 new WrapperMethodToGen(
                                                                         MethodName: method.Name,
-                                                                        ReturnTypeName: method.ReturnType.ToDisplayString(),
+                                                                        MethodReturnType: method.ReturnType.ToDisplayString(),
                                                                         method.GetNormalTaskTypeEnum(),
-                                                                        ParamsNames: method.Parameters.Select(a => a.Name),
-                                                                        ParamsTypeAndNameJoinedByCommaAppender: method.ParamsTypeAndNameJoinComma(),
-                                                                        InterfaceObjName: fieldSymbol.Name,
+                                                                        MethodParamNames: method.Parameters.Select(a => a.Name),
+                                                                        MethodParamsTypeAndNameJoinComma: method.ParamsTypeAndNameJoinComma(),
+                                                                        BackupFieldName: fieldSymbol.Name,
                                                                         WrapperLayerToGens: wrappersProviders.SelectReduceMaybe(wrappersProvider =>
                                                                         wrappersProvider.GetBestMatchWrappers(method)
                                                                         .FirstAsMaybe()
@@ -106,9 +107,9 @@ namespace InterfaceFillerCodeGen
                                                                 // dropped.
                                                                 if (semanticModel.Compilation.ClassifyCommonConversion(targetParam.Type, callerParam.Type).Exists)
                                                                 {
-                                                                    return Maybe<CustomCallerParamToGen>.Create(new(ParamName: callerParam.Name,
-                                                                                                                    TypeStrSrcStayOutside: callerParam.Type.ToDisplayString(),
-                                                                                                                    ParamNameTargetToReplace: targetParam.Name));
+                                                                    return Maybe<CustomCallerParamToGen>.Create(new(CallerParamName: callerParam.Name,
+                                                                                                                    CallerParamType: callerParam.Type.ToDisplayString(),
+                                                                                                                    ParamName: targetParam.Name));
                                                                 }
                                                                 else
                                                                 {

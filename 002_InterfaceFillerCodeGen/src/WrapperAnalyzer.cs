@@ -234,10 +234,9 @@ namespace InterfaceFillerCodeGen
                                 if (itype != null && itype.Length == 1)
                                 {
                                     var type = itype[0];
-                                    // The wrapper methods are looked up on the member's type using
-                                    // that type's name, not the wrapper object name from the
-                                    // attribute.
-                                    var wrapperMethodProviders = type.GetWrapperMethods(type.Name);
+                                    // Only the public wrapper methods of the member's type count,
+                                    // as for a wrapper object in the generator.
+                                    var wrapperMethodProviders = type.GetWrapperMethods(true);
                                     if (wrapperMethodProviders.IsEmpty())
                                     {
                                         Report(ctx, fieldSymbol, InterfaceFiller_WrapperObjectHasNoWrapperMethod, name);
