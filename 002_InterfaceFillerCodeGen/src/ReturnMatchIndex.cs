@@ -77,8 +77,8 @@ namespace InterfaceFillerCodeGen
             , IDictionary<string, ITypeSymbol> foundTypes, int level)
         {
             // A source that contains type parameters, arrays or other types that are not named
-            // never matches.
-            if (!source.GetAllNestedTypes().All(a => a is INamedTypeSymbol))
+            // never matches, and neither does void, which no Func can return.
+            if (source.SpecialType == SpecialType.System_Void || !source.GetAllNestedTypes().All(a => a is INamedTypeSymbol))
             {
                 yield return TypeParamMatchIndex.Fail;
                 yield break;

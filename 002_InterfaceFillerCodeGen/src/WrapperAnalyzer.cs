@@ -277,13 +277,14 @@ namespace InterfaceFillerCodeGen
                             {
                                 // More than one best match for the same interface method is
                                 // ambiguous, so every matching wrapper gets its own IFI1002 at its
-                                // own declaration; a single match or none reports nothing here.
+                                // own declaration, or at the field when a referenced assembly
+                                // declares it; a single match or none reports nothing here.
                                 var wrappers = wrappersProvider.GetBestMatchWrappers(method);
                                 if (wrappers.Count() > 1)
                                 {
                                     foreach (var wr in wrappers)
                                     {
-                                        Report(ctx, wr.WrapperMethodSymbol, WrapperWithArgumentMultipleMatch, method.Name, wr.WrapperMethodSymbol.Name);
+                                        Report(ctx, wr.WrapperMethodSymbol.DeclaringSyntaxReferences.IsEmpty ? fieldSymbol : wr.WrapperMethodSymbol, WrapperWithArgumentMultipleMatch, method.Name, wr.WrapperMethodSymbol.Name);
                                     }
                                 }
                                 // The value returned is discarded; the inner and outer ToList

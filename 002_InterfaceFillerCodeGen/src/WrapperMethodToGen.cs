@@ -16,10 +16,11 @@ namespace InterfaceFillerCodeGen
         public string GenCode()
         {
             // Task methods await without returning because an async Task body has no value to
-            // return; Task<T> returns the awaited value, and other types return the call directly.
+            // return; Task<T> returns the awaited value, void calls without return, and other
+            // types return the call directly.
             var (asyncR, awaitR) = MethodNormalTaskType switch
             {
-                NormalTaskTypeEnum.Other => ("", "return"),
+                NormalTaskTypeEnum.Other => ("", MethodReturnType == "void" ? "" : "return"),
                 NormalTaskTypeEnum.Task => ("async ", "await"),
                 NormalTaskTypeEnum.TaskGeneric => ("async ", "return await"),
                 _ => throw new ShouldNotBeHereException()

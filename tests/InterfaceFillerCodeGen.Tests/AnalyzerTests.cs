@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Linq;
+using Microsoft.CodeAnalysis;
 using Xunit;
 
 namespace InterfaceFillerCodeGen.Tests;
@@ -54,5 +56,31 @@ public class AnalyzerTests
         Assert.Equal(expected, reported);
         Assert.Empty(Harness.Analyze(GeneratorTests.WrapperObjectsSource));
         Assert.Empty(Harness.Analyze(GeneratorTests.CallerParamsSource));
+    }
+
+    [Fact]
+    public void Tied_wrappers_of_a_referenced_assembly_are_reported_at_the_field()
+    {
+        var library = Harness.Compile("""
+            public class LibraryWrappers
+            {
+                [Wrapper] public T First<T>(Func<T> next) => next();
+                [Wrapper] public T Second<T>(Func<T> next) => next();
+            }
+            """);
+        using var image = new MemoryStream();
+        Assert.True(library.Emit(image).Success);
+
+        var reported = Harness.Analyze("""
+            public interface IT { int Get(); }
+            public partial class UsesLibrary : IT
+            {
+                [InterfaceFiller(nameof(wrappers))] private IT target;
+                private LibraryWrappers wrappers = new();
+            }
+            """, MetadataReference.CreateFromImage(image.ToArray()));
+
+        Assert.Equal(new[] { "IFI1002 Second@9", "IFI1002 First@9" }.OrderBy(a => a),
+            reported.Select(d => $"{d.Id} {d.GetMessage().Split(' ').Last()}@{d.Location.GetLineSpan().StartLinePosition.Line + 1}").OrderBy(a => a));
     }
 }

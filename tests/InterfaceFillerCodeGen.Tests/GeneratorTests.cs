@@ -68,6 +68,7 @@ public class GeneratorTests
                 IEnumerable<int> Items();
                 string Text(int n);
                 int[] Array();
+                void Reset(List<string> log);
             }
 
             public class Impl : IS
@@ -77,6 +78,7 @@ public class GeneratorTests
                 public IEnumerable<int> Items() => new[] { 7 };
                 public string Text(int n) => "t" + n;
                 public int[] Array() => new[] { 9 };
+                public void Reset(List<string> log) => log.Add("reset");
             }
 
             public partial class W : IS
@@ -97,12 +99,13 @@ public class GeneratorTests
                 public static string Run()
                 {
                     IS w = new W();
+                    w.Reset(W.Log);
                     var values = $"{w.Count(1)} {w.Plain("abc")} {string.Join("", w.Items())} {w.Text(4)} {w.Array()[0]}";
                     return values + " | " + string.Join(" ", W.Log);
                 }
             }
             """);
-        Assert.Equal("2 3 7 t4 9 | ByN Exact Seq Named", result);
+        Assert.Equal("2 3 7 t4 9 | reset ByN Exact Seq Named", result);
     }
 
     [Fact]

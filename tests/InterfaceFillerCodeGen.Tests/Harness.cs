@@ -35,17 +35,17 @@ internal static class Harness
         .Select(path => (MetadataReference)MetadataReference.CreateFromFile(path))
         .ToArray();
 
-    public static CSharpCompilation Compile(string source) =>
+    public static CSharpCompilation Compile(string source, params MetadataReference[] libraries) =>
         CSharpCompilation.Create("Sample" + Guid.NewGuid().ToString("N"),
             new[] { CSharpSyntaxTree.ParseText(Usings + source) },
-            References,
+            References.Concat(libraries),
             new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary));
 
     /// <summary>The compilation with the generated files added, and their text.</summary>
-    public static (Compilation Output, string Generated) Generate(string source)
+    public static (Compilation Output, string Generated) Generate(string source, params MetadataReference[] libraries)
     {
         CSharpGeneratorDriver.Create(new IFSourceGenerator())
-            .RunGeneratorsAndUpdateCompilation(Compile(source), out var output, out _);
+            .RunGeneratorsAndUpdateCompilation(Compile(source, libraries), out var output, out _);
         return (output, string.Join("\n", output.SyntaxTrees.Skip(1).Select(t => t.ToString())));
     }
 
@@ -61,8 +61,8 @@ internal static class Harness
     }
 
     /// <summary>WrapperAnalyzer's diagnostics on the compilation that holds the generated code.</summary>
-    public static ImmutableArray<Diagnostic> Analyze(string source) =>
-        Generate(source).Output
+    public static ImmutableArray<Diagnostic> Analyze(string source, params MetadataReference[] libraries) =>
+        Generate(source, libraries).Output
             .WithAnalyzers(ImmutableArray.Create<DiagnosticAnalyzer>(new WrapperAnalyzer()))
             .GetAnalyzerDiagnosticsAsync().Result;
 }

@@ -30,12 +30,12 @@ namespace InterfaceFillerCodeGen.BackupFieldMethodCodeGen
         public string GenMethodCode(IMethodSymbol methodSymbol)
         {
             // Task-returning methods are emitted as async. A plain Task is awaited without
-            // returning, Task<T> returns the awaited value, and any other return type is returned
-            // directly.
+            // returning, Task<T> returns the awaited value, void is called without return, and any
+            // other return type is returned directly.
             string task, returnT;
                 (task, returnT) = methodSymbol.GetNormalTaskTypeEnum() switch
                 {
-                    NormalTaskTypeEnum.Other => ("", "return"),
+                    NormalTaskTypeEnum.Other => ("", methodSymbol.ReturnsVoid ? "" : "return"),
                     NormalTaskTypeEnum.Task => ("async ", "await"),
                     NormalTaskTypeEnum.TaskGeneric => ("async ", "return await"),
                     _ => throw new ShouldNotBeHereException()
