@@ -38,7 +38,7 @@ public class IFSourceGenerator : IIncrementalGenerator
             });
     }
 
-    internal static string Source(string methodCodes, bool isContainingNamespace, string containingNamespace, string classNameMinimallyQualifiedFormat)
+    internal static string Source(string methodCodes, bool isGlobalNamespace, string containingNamespace, string classNameMinimallyQualifiedFormat)
     {
         var partialClass = @$"
     partial class {classNameMinimallyQualifiedFormat}
@@ -47,7 +47,7 @@ public class IFSourceGenerator : IIncrementalGenerator
     }}
 ";
         // True here yields a file with no namespace block.
-        return isContainingNamespace
+        return isGlobalNamespace
             ? @$"// auto-generated
 
 {partialClass}

@@ -12,7 +12,7 @@ namespace InterfaceFillerCodeGen
         IEnumerable<string> MethodParamNames,
         string MethodParamsTypeAndNameJoinComma)
     {
-        public string GenInlineWrapper2(string funcName, string nextFuncName)
+        public string GenInlineWrapper(string funcName, string nextFuncName)
         {
             // Task-returning methods need async lambdas so each layer can await the next.
             var (asyncFuncP, awaitP, awaitF) = MethodNormalTaskType switch

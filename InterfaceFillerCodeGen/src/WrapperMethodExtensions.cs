@@ -18,14 +18,14 @@ namespace InterfaceFillerCodeGen
                 .JoinComma().Trim();
         }
         /// <summary>
-        /// When isPulicRequired is true, only public wrapper methods count. The analyzer passes
+        /// When isPublicRequired is true, only public wrapper methods count. The analyzer passes
         /// true when it checks a wrapper object's type.
         /// </summary>
-        public static IEnumerable<WrapperMethod> GetWrapperMethods(this ITypeSymbol typeSymbol,bool isPulicRequired)
+        public static IEnumerable<WrapperMethod> GetWrapperMethods(this ITypeSymbol typeSymbol,bool isPublicRequired)
         {
             var implementedMethodSymbols = typeSymbol.GetIMethodSymbols();
             return implementedMethodSymbols
-                .Where(a => a.HasWrapperAttribute() && (isPulicRequired? a.DeclaredAccessibility == Accessibility.Public : true))
+                .Where(a => a.HasWrapperAttribute() && (isPublicRequired? a.DeclaredAccessibility == Accessibility.Public : true))
                 .SelectReduceMaybe(WrapperMethod.Create);
         }
     }

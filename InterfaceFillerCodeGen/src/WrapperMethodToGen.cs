@@ -33,7 +33,7 @@ namespace InterfaceFillerCodeGen
             var (inlinedFuncs, lastBackupFunName) = WrapperLayerToGens.Aggregate(("", "f1"),
                 (p, wrapperLayer) =>
                 {
-                    var f = wrapperLayer.GenInlineWrapper2($"f{++i}", p.Item2);
+                    var f = wrapperLayer.GenInlineWrapper($"f{++i}", p.Item2);
                     return (p.Item1 + f, $"f{i}");
                 });
 

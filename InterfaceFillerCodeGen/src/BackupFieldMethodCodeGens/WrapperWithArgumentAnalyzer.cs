@@ -22,7 +22,7 @@ namespace InterfaceFillerCodeGen.BackupFieldMethodCodeGens
                                      isEnabledByDefault: true,
                                      description:
 @"Should be: TResult Wrapper<TArg1,..,TArgN,TResult>(TArg1 arg1,.., TArgN argN, Func<TArg1,..,TArgN,TResult> next).");
-        static readonly DiagnosticDescriptor WrapperWithArgumentMutipleMatch =
+        static readonly DiagnosticDescriptor WrapperWithArgumentMultipleMatch =
             new DiagnosticDescriptor("IFI1002",
                                      "WrapperWithArgument functions mutiple match",
                                      "WrapperWithArgument functions mutiple match: {0}",
@@ -116,7 +116,7 @@ namespace InterfaceFillerCodeGen.BackupFieldMethodCodeGens
         /// </summary>
         public override ImmutableArray<DiagnosticDescriptor> SupportedDiagnostics => ImmutableArray.Create(
             WrapperWithArgumentDeclareInvalid,
-            WrapperWithArgumentMutipleMatch,
+            WrapperWithArgumentMultipleMatch,
             Info,
             CallerInvalid,
             CallerMultiple,
