@@ -52,8 +52,8 @@ namespace InterfaceFillerCodeGen
                                                                 .Where(a => a.Name.IsContainedIn(wrapperObjNames) && a.CanBeReferencedByName && (a is IFieldSymbol || a is IPropertySymbol))
                                                                 .Select(a => a switch
                                                                 {
-                                                                    IPropertySymbol ct => new { ct.Type, ct.Name },
-                                                                    IFieldSymbol ct => new { ct.Type, ct.Name },
+                                                                    IPropertySymbol property => new { property.Type, property.Name },
+                                                                    IFieldSymbol field => new { field.Type, field.Name },
                                                                     _ => throw new ShouldNotBeHereException(),
                                                                 })).SelectReduceMaybe(a => WrapperMethodProvider.Create(a.Type, a.Name));
 

@@ -157,26 +157,26 @@ public static class Ext
     }
     public static IEnumerable<object> GetActualConstructorParams(this AttributeData attributeData)
     {
-        foreach(var i in attributeData.ConstructorArguments)
+        foreach(var argument in attributeData.ConstructorArguments)
         {
-            if(i.Kind == TypedConstantKind.Array)
+            if(argument.Kind == TypedConstantKind.Array)
             {
                 // Only non-empty string arrays become an argument; other arrays add nothing, so
                 // the argument list is shorter than the constructor expects.
-                if (i.Values.Any() && i.Values.First().Value is string)
+                if (argument.Values.Any() && argument.Values.First().Value is string)
                 {
-                    yield return i.Values.Select(a => (string)a.Value).ToArray();
+                    yield return argument.Values.Select(a => (string)a.Value).ToArray();
                 }
             }
-            else if(i.Kind == TypedConstantKind.Enum)
+            else if(argument.Kind == TypedConstantKind.Enum)
             {
                     // For an enum the constant holds the underlying number, e.g. 2; its text "2"
                     // is parsed back into the enum member with that value.
-                    yield return Enum.Parse(i.Type.GetTypeOf(), i.Value.ToString());
+                    yield return Enum.Parse(argument.Type.GetTypeOf(), argument.Value.ToString());
             }
             else
             {
-                yield return i.Value;
+                yield return argument.Value;
             }
         }
     }

@@ -101,9 +101,9 @@ public static class MaybeExt
         Maybe<T2> maybe2,
         Func<T1, T2, T3> selector)
     {
-        Func<T2, T3> am(T1 m1) =>
+        Func<T2, T3> selectorWithFirst(T1 m1) =>
             m2 => selector(m1, m2);
 
-        return maybe1.FmapJ(m1 => maybe2.Fmap(am(m1)));
+        return maybe1.FmapJ(m1 => maybe2.Fmap(selectorWithFirst(m1)));
     }
 }

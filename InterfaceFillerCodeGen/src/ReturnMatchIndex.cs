@@ -107,19 +107,19 @@ namespace InterfaceFillerCodeGen
             }
             else
             {
-                var srcType = source as INamedTypeSymbol;
-                var dstTypeS = destination as INamedTypeSymbol;
-                if (srcType != null && srcType.IsGenericType && dstTypeS != null && dstTypeS.IsGenericType)
+                var srcNamedType = source as INamedTypeSymbol;
+                var dstNamedType = destination as INamedTypeSymbol;
+                if (srcNamedType != null && srcNamedType.IsGenericType && dstNamedType != null && dstNamedType.IsGenericType)
                 {
                     // Definitions are compared by display text. Equal definitions have the same
                     // arity, so Zip pairs every argument.
-                    if (srcType.OriginalDefinition.ToDisplayString() ==
-                        dstTypeS.OriginalDefinition.ToDisplayString())
+                    if (srcNamedType.OriginalDefinition.ToDisplayString() ==
+                        dstNamedType.OriginalDefinition.ToDisplayString())
                     {
                         yield return new TypeParamMatchIndex(level, 1);
                         // foundTypes is shared across sibling arguments, so a binding made in one
                         // argument constrains the later ones.
-                        foreach (var output in srcType.TypeArguments.Zip(dstTypeS.TypeArguments,
+                        foreach (var output in srcNamedType.TypeArguments.Zip(dstNamedType.TypeArguments,
                                      (s, d) => CreateCore(s, d, foundTypes, level + 1)).Flat())
                         {
                             yield return output;

@@ -217,27 +217,27 @@ namespace InterfaceFillerCodeGen
                                 // Only fields and properties that can be referenced by name count;
                                 // a method or nested type with the same name does not resolve a
                                 // wrapper name.
-                                var s = from sym in classTypeSymbol.GetMembers()
-                                        where sym.Name == name &&
-                                              sym.CanBeReferencedByName &&
-                                              (sym is IFieldSymbol || sym is IPropertySymbol)
-                                        let type = sym switch
-                                        {
-                                            IPropertySymbol p => p.Type,
-                                            IFieldSymbol f => f.Type,
-                                            _ => throw new ShouldNotBeHereException()
-                                        }
-                                        select type;
-                                var itype = s.ToArray();
+                                var memberTypes = from sym in classTypeSymbol.GetMembers()
+                                                  where sym.Name == name &&
+                                                        sym.CanBeReferencedByName &&
+                                                        (sym is IFieldSymbol || sym is IPropertySymbol)
+                                                  let type = sym switch
+                                                  {
+                                                      IPropertySymbol p => p.Type,
+                                                      IFieldSymbol f => f.Type,
+                                                      _ => throw new ShouldNotBeHereException()
+                                                  }
+                                                  select type;
+                                var wrapperObjTypes = memberTypes.ToArray();
                                 // Exactly one matching member is required; zero matches, or
                                 // several members with the same name, both produce IFI1008.
-                                if (itype != null && itype.Length == 1)
+                                if (wrapperObjTypes != null && wrapperObjTypes.Length == 1)
                                 {
-                                    var type = itype[0];
+                                    var type = wrapperObjTypes[0];
                                     // Only the public wrapper methods of the member's type count,
                                     // as for a wrapper object in the generator.
-                                    var wrapperMethodProviders = type.GetWrapperMethods(true);
-                                    if (wrapperMethodProviders.IsEmpty())
+                                    var wrapperMethods = type.GetWrapperMethods(true);
+                                    if (wrapperMethods.IsEmpty())
                                     {
                                         Report(ctx, fieldSymbol, InterfaceFiller_WrapperObjectHasNoWrapperMethod, name);
                                     }
@@ -270,8 +270,8 @@ namespace InterfaceFillerCodeGen
                             // for ambiguous wrappers; hand-written implementations are skipped.
                             fieldSymbol.Type.GetIMethodSymbols().Where(m =>
                             {
-                                var s = classTypeSymbol.FindImplementationForInterfaceMember(m);
-                                return s != null && s.GetAttributeObj<IFCodeGenAttribute>().HasValue() ||
+                                var implementation = classTypeSymbol.FindImplementationForInterfaceMember(m);
+                                return implementation != null && implementation.GetAttributeObj<IFCodeGenAttribute>().HasValue() ||
                                         classTypeSymbol.FindImplementationForInterfaceMember(m) == null;
                             }).Select(method => wrappersProviders.Select(wrappersProvider =>
                             {
