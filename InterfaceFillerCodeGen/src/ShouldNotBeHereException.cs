@@ -1,5 +1,4 @@
 using System;
-using System.Reflection.Metadata.Ecma335;
 
 namespace InterfaceFillerCodeGen
 {

@@ -40,7 +40,7 @@ namespace InterfaceFillerCodeGen
                new DiagnosticDescriptor(
                    id: "IFI1004",
                    title: "CallerParameter attribute requires default value",
-                   messageFormat: "CallerParameter attribute " + "{0} requires default value",
+                   messageFormat: "CallerParameter attribute {0} requires default value",
                    category: "InterfaceFiller.Wrapper",
                    defaultSeverity: DiagnosticSeverity.Error,
                    isEnabledByDefault: true);
@@ -49,7 +49,7 @@ namespace InterfaceFillerCodeGen
                new DiagnosticDescriptor(
                    id: "IFI1005",
                    title: "Multiple CallerParameter attributes",
-                   messageFormat: "Multiple CallerParameter attributes" + " for {0}",
+                   messageFormat: "Multiple CallerParameter attributes for {0}",
                    category: "InterfaceFiller.Wrapper",
                    defaultSeverity: DiagnosticSeverity.Error,
                    isEnabledByDefault: true);
@@ -60,7 +60,7 @@ namespace InterfaceFillerCodeGen
                new DiagnosticDescriptor(
                    id: "IFI1006",
                    title: "InterfaceFiller backup field has different interface with the class",
-                   messageFormat: "InterfaceFiller" + " backup field {0} has different interface with the class",
+                   messageFormat: "InterfaceFiller backup field {0} has different interface with the class",
                    category: "InterfaceFiller.Wrapper",
                    defaultSeverity: DiagnosticSeverity.Error,
                    isEnabledByDefault: true);
@@ -69,7 +69,7 @@ namespace InterfaceFillerCodeGen
                new DiagnosticDescriptor(
                    id: "IFI1007",
                    title: "InterfaceFiller backup field can not be static",
-                   messageFormat: "InterfaceFiller" + " backup field {0} can not be static",
+                   messageFormat: "InterfaceFiller backup field {0} can not be static",
                    category: "InterfaceFiller.Wrapper",
                    defaultSeverity: DiagnosticSeverity.Error,
                    isEnabledByDefault: true);
@@ -78,7 +78,7 @@ namespace InterfaceFillerCodeGen
                new DiagnosticDescriptor(
                    id: "IFI1008",
                    title: "InterfaceFiller object name is invalid",
-                   messageFormat: "InterfaceFiller" + " object name {0} is invalid",
+                   messageFormat: "InterfaceFiller object name {0} is invalid",
                    category: "InterfaceFiller.Wrapper",
                    defaultSeverity: DiagnosticSeverity.Error,
                    isEnabledByDefault: true);
@@ -87,7 +87,7 @@ namespace InterfaceFillerCodeGen
                new DiagnosticDescriptor(
                    id: "IFI1009",
                    title: "InterfaceFiller wrapper object has no wrapper method",
-                   messageFormat: "InterfaceFiller"+" wrapper object {0} has no wrapper method",
+                   messageFormat: "InterfaceFiller wrapper object {0} has no wrapper method",
                    category: "InterfaceFiller.Wrapper",
                    defaultSeverity: DiagnosticSeverity.Error,
                    isEnabledByDefault: true);
@@ -97,7 +97,7 @@ namespace InterfaceFillerCodeGen
                new DiagnosticDescriptor(
                    id: "IFI1010",
                    title: "InterfaceFiller has duplicated wrapper object name.",
-                   messageFormat: "InterfaceFiller " + "{0} has duplicated wrapper object name",
+                   messageFormat: "InterfaceFiller {0} has duplicated wrapper object name",
                    category: "InterfaceFiller.Wrapper",
                    defaultSeverity: DiagnosticSeverity.Error,
                    isEnabledByDefault: true);
